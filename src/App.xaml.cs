@@ -153,8 +153,12 @@ namespace TalveTor
                     // Shutdown only queues the exit, so this call still runs and brings the
                     // already running copy forward before this one ends.
                     LanreLixSingleApplicationInstance.BringToFront();
+                    return;
                 }
             }
+
+            MainWindow = new Views.LanreLixMainView(new ViewModels.LanreLixMainViewModel());
+            MainWindow.Show();
         }
 
         /// <summary>

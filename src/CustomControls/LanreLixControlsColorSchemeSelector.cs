@@ -2,10 +2,6 @@ using System;
 using System.Configuration;
 using System.Text.RegularExpressions;
 
-using NASCommonResources.Config;
-using NASCommonResources.Exceptions;
-using NASCommonResources.Log;
-using NASCommonResources.Util;
 
 using System.Windows;
 using System.Windows.Markup;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Configuration;
 
 using log4net;
-using NASCommonResources.Config;
 using NASDongle;
 
 namespace TalveTor.ProductFilter

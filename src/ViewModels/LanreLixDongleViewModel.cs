@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
-using DALRONORCommonResources;
+using NASCommonResources;
 
 namespace TalveTor.ViewModels
 {

@@ -2,9 +2,9 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using TalveTor.NASWSLicense;
-using DALRONORCommonResources;
+using NASCommonResources;
 using System.Windows.Controls;
-using DALRONORCrypt;
+using NASCrypt;
 
 namespace TalveTor.ViewModels
 {

@@ -5,7 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Configuration;
 using System.Windows.Media;
-using DALRONORDongle;
+using NASDongle;
 
 namespace TalveTor.ViewModels
 {
