@@ -145,6 +145,7 @@ namespace TalveTor.ViewModels
 
             LanreLixGlobals.isFirmwareUpdateProcessing = false;
             DongleDetectionManager.IsFirmwareUpdateComplete = true;
+            WarningVisibility = Visibility.Collapsed;
             TextAutoUpdateVisibility = Visibility.Collapsed;
             EnableTabs?.Invoke();
             DongleDetectionManager.StartDongleDetection(false);
