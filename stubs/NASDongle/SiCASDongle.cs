@@ -68,11 +68,12 @@ namespace NASDongle
         public string getFileBuffer(uint[] firmCodes)
         {
             var context = new List<string> { SerialKey + SerialNumber };
+            string[] lines = File.ReadAllLines(_file);
             foreach (uint firmCode in firmCodes)
             {
                 string prefix = ProductKey + firmCode + ":";
                 context.Add("firmcode=" + firmCode);
-                context.AddRange(File.ReadAllLines(_file).Where(l => l.StartsWith(prefix)));
+                context.AddRange(lines.Where(l => l.StartsWith(prefix)));
             }
             return string.Join(Environment.NewLine, context);
         }
