@@ -97,10 +97,10 @@ namespace TalveTor.ProductFilter
 
                     if (authorized.IsCountered)
                     {
-                        // Keeps whatever follows the title length as the counter, e.g. Text "SBL
-                        // 12" with Title "SBL " (length 4) gives "12", so the shown name becomes
-                        // "SBL 12".
-                        string countNumber = item.Text.Substring(authorized.Title.Length);
+                        // Keeps whatever follows the original name in the text as the counter,
+                        // e.g. Text "SBL 12" with original name "SBL " gives "12", so the shown
+                        // name becomes "SBL 12".
+                        string countNumber = item.Text.Substring(item.Text.IndexOf(key, StringComparison.Ordinal) + key.Length);
                         item.Text = authorized.Title + countNumber;
                     }
                     else

@@ -24,7 +24,7 @@ namespace TalveTor.Tests
         [Fact]
         public void WithTheOemFilterAuthorisedProductsAreRenamedAndListedFirst()
         {
-            SiCASDongle dongle = DongleWith("Other A", "SBL 12", "Other B", "inLab Stack SW 4.0");
+            SiCASDongle dongle = DongleWith("Other A", "SBL 12", "Other B", "inLab Stack SW 4.0", "Lab SBL 5");
             LanreLixGlobals.ProductMngr = ProductManager.CreateInstance(true, false);
             try
             {
@@ -35,7 +35,7 @@ namespace TalveTor.Tests
                 LanreLixGlobals.ProductMngr = ProductManager.CreateInstance(false, false);
             }
 
-            Assert.Equal(new[] { "Brain CAM MC XL", "SBL 12", "Brain CAM MC XL", "License 1", "License 2" }, Names(dongle));
+            Assert.Equal(new[] { "Brain CAM MC XL", "SBL 12", "Brain CAM MC XL", "SBL 5", "License 1", "License 2" }, Names(dongle));
         }
 
         [Fact]
