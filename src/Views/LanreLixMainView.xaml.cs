@@ -127,7 +127,10 @@ namespace TalveTor.Views
           {
             // Unregister event handler
             _contentControl.Loaded -= Content_Loaded;
-            _headerGrid.MouseDown -= HeaderGrid_MouseDown;
+            if (null != _headerGrid)
+            {
+              _headerGrid.MouseDown -= HeaderGrid_MouseDown;
+            }
           }
         }
       }
