@@ -69,11 +69,12 @@ namespace TalveTor
                 for (int i = 0; i <= theArgs.Length - 1; i++)
                 {
                     string props = theArgs[i];
-                    if (props.Contains(culture))
+                    if (props.Contains(culture) && props.Length > props.IndexOf(culture) + culture.Length)
                     {
                        // Takes everything after "culture" plus one separator character, so
                        // "culture=de-DE" gives start 0+7+1=8 and length 13-7-1-0=5, which is
-                       // "de-DE". Unlike the other switches, this match is case-sensitive.
+                       // "de-DE"; a bare "culture" is skipped. Unlike the other switches, this
+                       // match is case-sensitive.
                        this.Properties[culture] = props.Substring(props.IndexOf(culture) + culture.Length + 1, props.Length - culture.Length - 1 - props.IndexOf(culture));
                     }
 
