@@ -5,7 +5,7 @@ using Xunit;
 
 namespace TalveTor.Tests
 {
-    /// <summary>The dongle step (J5) and the firmware decisions of the dongle detection (J9).</summary>
+    /// <summary>The dongle step and the firmware decisions of the dongle detection.</summary>
     [Collection("Program")]
     public class DongleTests
     {

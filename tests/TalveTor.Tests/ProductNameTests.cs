@@ -5,7 +5,7 @@ using Xunit;
 
 namespace TalveTor.Tests
 {
-    /// <summary>The product names that the dongle information step shows (J8).</summary>
+    /// <summary>The product names that the dongle information step shows.</summary>
     [Collection("Program")]
     public class ProductNameTests
     {

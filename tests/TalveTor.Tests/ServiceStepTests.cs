@@ -8,7 +8,7 @@ using Xunit;
 
 namespace TalveTor.Tests
 {
-    /// <summary>The steps that ask the licence web service: connection (J4) and licence key (J6).</summary>
+    /// <summary>The steps that ask the licence web service: connection and licence key.</summary>
     [Collection("Program")]
     public class ServiceStepTests
     {
