@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO.Ports;
 using System.Reflection;
 using System.ServiceModel;
 using System.Windows;
@@ -351,7 +350,7 @@ namespace TalveTor.ViewModels
 
         this.WaitSpinVisibility = Visibility.Collapsed;
         this.IsButtonActivateLicenseEnabled = true;
-        if (log.isLogOn) log.Log.ErrorFormat("{0}{2}{1}", LanreLixResourceManager.GetResourceString(LanreLixResourceManager.SiEStringResource.IDS_Activation_ErrGetFirmCodes), oEx.Message.ToString(), Environment.NewLine);
+        if (log.isLogOn) log.Log.ErrorFormat("{0}{2}{1}", LanreLixResourceManager.GetResourceString(LanreLixResourceManager.SiEStringResource.IDS_Activation_ErrGetFirmCodes), oEx.Message, Environment.NewLine);
         this.ActivationResult = LanreLixResourceManager.GetResourceString(LanreLixResourceManager.SiEStringResource.IDS_Activation_ErrNASCodePermanentSearchFailed);
       }
     }
@@ -453,7 +452,7 @@ namespace TalveTor.ViewModels
 
         this.WaitSpinVisibility = Visibility.Collapsed;
         this.IsButtonActivateLicenseEnabled = true;
-        if (log.isLogOn) log.Log.ErrorFormat("{0}{2}{1}", LanreLixResourceManager.GetResourceString(LanreLixResourceManager.SiEStringResource.IDS_Activation_ErrGetFirmCodes), oEx.Message.ToString(), Environment.NewLine);
+        if (log.isLogOn) log.Log.ErrorFormat("{0}{2}{1}", LanreLixResourceManager.GetResourceString(LanreLixResourceManager.SiEStringResource.IDS_Activation_ErrGetFirmCodes), oEx.Message, Environment.NewLine);
         this.ActivationResult = LanreLixResourceManager.GetResourceString(LanreLixResourceManager.SiEStringResource.IDS_Activation_ErrNASCodePermanentSearchFailed);
       }
     } //EOM
@@ -471,7 +470,7 @@ namespace TalveTor.ViewModels
       {
         this.InitLicenseClient();
 
-        if (log.isLogOn) log.Log.ErrorFormat("{0}{2}{1}", LanreLixResourceManager.GetResourceString(LanreLixResourceManager.SiEStringResource.IDS_Activation_ErrGetFirmCodes), oEx.Message.ToString(), Environment.NewLine);
+        if (log.isLogOn) log.Log.ErrorFormat("{0}{2}{1}", LanreLixResourceManager.GetResourceString(LanreLixResourceManager.SiEStringResource.IDS_Activation_ErrGetFirmCodes), oEx.Message, Environment.NewLine);
       }
     }
 
@@ -546,7 +545,7 @@ namespace TalveTor.ViewModels
 
         this.WaitSpinVisibility = Visibility.Collapsed;
         this.IsButtonActivateLicenseEnabled = true;
-        if (log.isLogOn) log.Log.ErrorFormat("{0}{2}{1}", LanreLixResourceManager.GetResourceString(LanreLixResourceManager.SiEStringResource.IDS_Activation_ErrGetFirmCodes), oEx.Message.ToString(), Environment.NewLine);
+        if (log.isLogOn) log.Log.ErrorFormat("{0}{2}{1}", LanreLixResourceManager.GetResourceString(LanreLixResourceManager.SiEStringResource.IDS_Activation_ErrGetFirmCodes), oEx.Message, Environment.NewLine);
         this.ActivationResult = LanreLixResourceManager.GetResourceString(LanreLixResourceManager.SiEStringResource.IDS_Activation_ErrNASCodePermanentSearchFailed);
         if (InstLicSucc != null)
         {
