@@ -108,16 +108,16 @@ namespace TalveTor.ViewModels
           if (license != null)
           {
             // Unregister event handler
-            license.ActivateKeyCompleted -= this.ac_ActivateKeyCompleted;
-            license.UploadContextCompleted -= this.ac_UploadContextCompleted;
-            license.DownloadActivateContextCompleted -= this.ac_DownloadActivateContextCompleted;
+            license.ActivateKeyCompleted -= this.license_ActivateKeyCompleted;
+            license.UploadContextCompleted -= this.license_UploadContextCompleted;
+            license.DownloadActivateContextCompleted -= this.license_DownloadActivateContextCompleted;
           }
           license = new SiASWSILicenseClient();
 
           // Register for event
-          license.ActivateKeyCompleted += this.ac_ActivateKeyCompleted;
-          license.UploadContextCompleted += this.ac_UploadContextCompleted;
-          license.DownloadActivateContextCompleted += this.ac_DownloadActivateContextCompleted;
+          license.ActivateKeyCompleted += this.license_ActivateKeyCompleted;
+          license.UploadContextCompleted += this.license_UploadContextCompleted;
+          license.DownloadActivateContextCompleted += this.license_DownloadActivateContextCompleted;
         }
       }
       catch
@@ -362,7 +362,7 @@ namespace TalveTor.ViewModels
     /// <summary>
     /// React to response from NASWS server for Activation Activate datablock request 
     /// </summary>
-    private void ac_ActivateKeyCompleted(object sender, ActivateKeyCompletedEventArgs e)
+    private void license_ActivateKeyCompleted(object sender, ActivateKeyCompletedEventArgs e)
     {
       try
       {
@@ -460,7 +460,7 @@ namespace TalveTor.ViewModels
     /// <summary>
     /// Callback from service to upload context
     /// </summary>
-    private void ac_UploadContextCompleted(object sender, UploadContextCompletedEventArgs e)
+    private void license_UploadContextCompleted(object sender, UploadContextCompletedEventArgs e)
     {
       try
       {
@@ -477,7 +477,7 @@ namespace TalveTor.ViewModels
     /// <summary>
     /// Callback when request data to activate license completed
     /// </summary>
-    private void ac_DownloadActivateContextCompleted(object sender, DownloadActivateContextCompletedEventArgs e)
+    private void license_DownloadActivateContextCompleted(object sender, DownloadActivateContextCompletedEventArgs e)
     {
       try
       {
