@@ -90,10 +90,10 @@ namespace TalveTor.Behaviors
         /// <summary>
         /// Is the given text allowed within the textbox
         /// </summary>
-        bool TextBoxTextAllowed(String Text2)
+        bool TextBoxTextAllowed(String text)
         {
             // An empty string passes, because TrueForAll is true for an empty array.
-            return Array.TrueForAll<char>(Text2.ToCharArray(),
+            return Array.TrueForAll<char>(text.ToCharArray(),
                 delegate(char c) { return c == '-' || Char.IsLetterOrDigit(c); });
         }
         #endregion
