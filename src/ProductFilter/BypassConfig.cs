@@ -102,7 +102,7 @@ namespace TalveTor.ProductFilter
         private static ConfigurationPropertyCollection _properties;
         private static ConfigurationProperty _propOriginalName;
         private static ConfigurationProperty _propTitle;
-        private static ConfigurationProperty _propCounterd;
+        private static ConfigurationProperty _propCountered;
 
         protected override ConfigurationPropertyCollection Properties
         {
@@ -116,8 +116,8 @@ namespace TalveTor.ProductFilter
         {
             _propOriginalName = new ConfigurationProperty("OriginalName", typeof(string), null, ConfigurationPropertyOptions.IsKey);
             _propTitle = new ConfigurationProperty("Title", typeof(string), null, ConfigurationPropertyOptions.IsKey);
-            _propCounterd = new ConfigurationProperty("Countered", typeof(string), null, ConfigurationPropertyOptions.IsKey);
-            _properties = new ConfigurationPropertyCollection { _propOriginalName, _propTitle, _propCounterd };
+            _propCountered = new ConfigurationProperty("Countered", typeof(string), null, ConfigurationPropertyOptions.IsKey);
+            _properties = new ConfigurationPropertyCollection { _propOriginalName, _propTitle, _propCountered };
         }
 
         /// <summary>
@@ -163,7 +163,7 @@ namespace TalveTor.ProductFilter
         {
             get
             {
-                string countered = this[_propCounterd] as string;
+                string countered = this[_propCountered] as string;
                 // Accepts "true" or "false" in any letter case; any other text throws
                 // FormatException.
                 return bool.Parse(countered ?? "false");
@@ -171,7 +171,7 @@ namespace TalveTor.ProductFilter
             set
             {
                 // bool.ToString writes "True" or "False", which the getter parses back.
-                this[_propCounterd] = value.ToString();
+                this[_propCountered] = value.ToString();
             }
         }
     }
