@@ -23,10 +23,6 @@ namespace TalveTor.ViewModels
         /// it stay attached across checks.
         /// </summary>
         private SiASWSILicenseClient license = new SiASWSILicenseClient();
-        private string _licensekey = String.Empty;
-        private string _productTicketInfo = String.Empty;
-        private string _licenseMessage = String.Empty;
-        private string _licenseKeyText = String.Empty;
 
         public LanreLixLicensekeyViewModel()
         {
