@@ -68,35 +68,35 @@ namespace TalveTor
                 string[] theArgs = Environment.GetCommandLineArgs();
                 for (int i = 0; i <= theArgs.Length - 1; i++)
                 {
-                    string props = theArgs[i];
-                    if (props.Contains(culture) && props.Length > props.IndexOf(culture) + culture.Length)
+                    string arg = theArgs[i];
+                    if (arg.Contains(culture) && arg.Length > arg.IndexOf(culture) + culture.Length)
                     {
                        // Takes everything after "culture" plus one separator character, so
                        // "culture=de-DE" gives start 0+7+1=8 and length 13-7-1-0=5, which is
                        // "de-DE"; a bare "culture" is skipped. Unlike the other switches, this
                        // match is case-sensitive.
-                       this.Properties[culture] = props.Substring(props.IndexOf(culture) + culture.Length + 1, props.Length - culture.Length - 1 - props.IndexOf(culture));
+                       this.Properties[culture] = arg.Substring(arg.IndexOf(culture) + culture.Length + 1, arg.Length - culture.Length - 1 - arg.IndexOf(culture));
                     }
 
-                    if (props.ToLower().Contains(_autoconnect))
+                    if (arg.ToLower().Contains(_autoconnect))
                     {
                         // Only the last character of the trimmed argument counts. "autoconnect=0"
                         // turns it off, and any other final character, such as "autoconnect=1" or
                         // a bare "autoconnect", turns it on.
-                        LanreLixGlobals.autoConnect = (props.ToLower().Trim().Substring(props.Trim().Length - 1, 1) != "0");
+                        LanreLixGlobals.autoConnect = (arg.ToLower().Trim().Substring(arg.Trim().Length - 1, 1) != "0");
                     }
 
-                    if (props.ToLower().Contains(_oem))
+                    if (arg.ToLower().Contains(_oem))
                     {
                         // forces the OEM mode of the product.
                         LanreLixGlobals.ProductMngr = ProductFilter.ProductManager.CreateInstance(true, false);
                     }
 
-                    if (props.ToLower().Contains(_singleInstance))
+                    if (arg.ToLower().Contains(_singleInstance))
                     {
                         // Uses the same last-character rule as autoconnect. "singleinstance=0"
                         // skips the mutex in OnStartup and the release in Application_Exit.
-                        _isSingleInstance = (props.ToLower().Trim().Substring(props.Trim().Length - 1, 1) != "0");
+                        _isSingleInstance = (arg.ToLower().Trim().Substring(arg.Trim().Length - 1, 1) != "0");
                     }
                 }
             }
