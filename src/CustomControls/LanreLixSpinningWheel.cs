@@ -2,7 +2,7 @@ using System.Windows.Controls;
 
 namespace TalveTor.CustomControls
 {
-    public class LanreLixSpinningWheel: System.Windows.Controls.Control
+    public class LanreLixSpinningWheel: Control
     {
         static LanreLixSpinningWheel()
         {

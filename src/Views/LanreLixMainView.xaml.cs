@@ -58,7 +58,7 @@ namespace TalveTor.Views
     private void Content_Loaded(object sender, RoutedEventArgs e)
     {
       // get header grid from content
-      _headerGrid = FindElementByName<Grid>(sender as ContentControl, ("PART_HeaderGrid"));
+      _headerGrid = FindElementByName<Grid>(sender as ContentControl, "PART_HeaderGrid");
       if (null != _headerGrid)
       {
         // catch mouse click on grid to deplace window
@@ -84,7 +84,7 @@ namespace TalveTor.Views
     private void Window_SourceInitialized(object sender, EventArgs e)
 		{
 			// Obtain the window handle for the View
-			var source = HwndSource.FromHwnd(new System.Windows.Interop.WindowInteropHelper(this).Handle);
+			var source = HwndSource.FromHwnd(new WindowInteropHelper(this).Handle);
 			// Add the event handler hook for the device change event
 			source.AddHook(this.WndProc);
 		}
